@@ -1,0 +1,48 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+
+[Serializable]
+public abstract class DataFile
+{
+	public DateTime lastSave;
+
+	public event EventHandler dataDeleted = delegate { };
+
+	//Save name
+	public string fileName
+	{
+		get
+		{
+			return GetFileName();
+		}
+	}
+
+	public bool deleteable
+	{
+		get
+		{
+			return GetDeletable();
+		}
+	}
+
+	public void NotifyFileDeletion()
+	{
+		if(deleteable)
+		{
+			dataDeleted(this, null);
+		}
+	}
+
+	protected virtual bool GetDeletable()
+	{
+		return true;
+	}
+
+	protected abstract string GetFileName();
+
+	public void Save()
+	{
+		DataPersistence.Save(this);
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Top-level game phases, ordered from menu to credits.
+/// </summary>
+public enum GameState : int {
+    Menu,
+    GamePlay,
+    GameOver,
+    Credits,
+}

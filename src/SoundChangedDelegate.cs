@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when sound settings change; takes no arguments.
+/// </summary>
+public delegate void SoundChangedDelegate();

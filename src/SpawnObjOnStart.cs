@@ -1,5 +1,5 @@
 using UnityEngine;
-using LivelyEffects;
+using static LivelyEffects;
 
 /// <summary>
 /// Keeps the object hidden at zero scale until the game starts, then activates it, grows it in and

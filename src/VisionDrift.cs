@@ -1,5 +1,5 @@
 using UnityEngine;
-using LivelyEffects;
+using static LivelyEffects;
 
 /// <summary>
 /// Replaces local position with a vertical sine offset.

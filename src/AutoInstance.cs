@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks a prefab that AutoInstancer turns into one scene instance.
+/// </summary>
+public interface AutoInstance {
+}

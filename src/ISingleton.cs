@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks a class that Singleton keeps one instance of.
+/// </summary>
+public interface ISingleton {
+}

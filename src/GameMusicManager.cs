@@ -58,6 +58,9 @@ public class GameMusicManager : BaseManager<GameMusicManager>
 
 		if (musicGroup != null)
 		{
+			// The group must be registered with the manager before listening, as in
+			// GameSoundAdjustor.
+			Singleton.Get<GameSoundManager>().CheckLoaded(musicGroup);
 			musicGroup.ListenToUpdate(OnMusicChange);
 		}
 	}

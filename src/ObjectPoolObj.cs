@@ -19,12 +19,13 @@ public class ObjectPoolObj : MonoBehaviour
             if (homePool != null) { return homePool; }
             if (prefabPool != null) { return AutoInstancer.Get<ObjectPool>(prefabPool); }
             // The fallback pool uses this GameObject as its prefab, parents spawns under itself
-            // and caps at 100.
+            // and caps at 100; it is kept as the home pool, so later calls reuse it.
             GameObject newObj = new GameObject(gameObject.name + "_Pool");
             ObjectPool pool = newObj.AddComponent<ObjectPool>();
             pool.poolPrefab = gameObject;
             pool.parentTo = pool.transform;
             pool.maxPoolSize = 100;
+            homePool = pool;
             return homePool;
         }
     }

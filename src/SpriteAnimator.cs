@@ -102,7 +102,7 @@ public class SpriteAnimator : MonoBehaviour
             animating = true;
             frameIndex = startIndex;
             intervalLeft = frameInterval;
-            frameRenderer.sprite = frames[0];
+            frameRenderer.sprite = frames[frameIndex];
             started(this, null);
         }
         else

@@ -162,7 +162,7 @@ namespace UnityEngine
                 string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path))
                 {
-                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ShockwaveGame");
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "persistent-data");
                 }
                 Directory.CreateDirectory(path);
                 return path;

@@ -24,17 +24,17 @@ public class TextFlashEffect : MonoBehaviour, IEffect {
 		
 		//calculate delay for fade and pause
 		_delay = 1f ;
-		// Flash here runs before Speed is applied; the coroutine reads _delay only after its first
-		// yield, so it still sees the scaled value.
-		if (FlashOnStart) 
-		{
-			Flash();
-		}
 
 		//change speed to make delay longer / smaller
 		if (Speed != 0.0f) 
 		{
 			_delay /= Speed;
+		}
+
+		// Flash only once Speed is applied: the coroutine's first fade reads _delay at once.
+		if (FlashOnStart) 
+		{
+			Flash();
 		}
 	}
 	

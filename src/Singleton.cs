@@ -39,7 +39,7 @@ public class Singleton
             // DontDestroyOnLoad only applies to root objects, so parented ones stay scene-bound.
             if (keep.transform.parent == null) { GameObject.DontDestroyOnLoad(keep.gameObject); }
 
-            singletons.Add(type, keep);
+            singletons[type] = keep;
 
             return true;
         }

@@ -215,8 +215,9 @@ public class GamePlayStateManager : MonoBehaviour
             {
                 matchCountText.text = matchCounter.ToString("0");
             }
-            // Starts the heartbeat just before the display switches to tenths at 10 seconds.
-            if (matchCounter < 10.5f && matchCounterHeartbeat != null)
+            // Starts the heartbeat once, just before the display switches to tenths at 10 seconds;
+            // Continious then keeps it beating.
+            if (matchCounter < 10.5f && matchCounterHeartbeat != null && !matchCounterHeartbeat.Continious)
             {
                 matchCounterHeartbeat.StartEffect();
                 matchCounterHeartbeat.Continious = true;

@@ -9,10 +9,7 @@ namespace UnityEngine
     {
         public float alpha = 1f;
     }
-}
 
-namespace UnityEngine.UI
-{
     public sealed class CanvasRenderer
     {
         float from = 1f, to = 1f, duration;
@@ -42,7 +39,10 @@ namespace UnityEngine.UI
             start = Now(unscaled);
         }
     }
+}
 
+namespace UnityEngine.UI
+{
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;

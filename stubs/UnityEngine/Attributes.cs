@@ -73,7 +73,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] UnityAction listeners;
         public void AddListener(UnityAction call) { listeners += call; }
-        public void RemoveListener(UnityAction call) { listeners -= call; }
         public void Invoke()
         {
             if (listeners != null) { listeners(); }

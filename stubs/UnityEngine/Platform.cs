@@ -51,8 +51,6 @@ namespace UnityEngine
         None = 0,
         Space = 32,
         A = 97,
-        D = 100,
-        W = 119,
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

@@ -65,7 +65,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material sharedMaterial;
         Material ownMaterial;
         readonly MaterialPropertyBlock properties = new MaterialPropertyBlock();
 
@@ -74,10 +73,7 @@ namespace UnityEngine
         {
             get
             {
-                if (ownMaterial == null)
-                {
-                    ownMaterial = new Material { color = sharedMaterial != null ? sharedMaterial.color : Color.white };
-                }
+                if (ownMaterial == null) { ownMaterial = new Material(); }
                 return ownMaterial;
             }
         }
@@ -117,11 +113,6 @@ namespace UnityEngine
         public Keyframe[] keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
 
         public float Evaluate(float time)
         {

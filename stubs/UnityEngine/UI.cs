@@ -24,12 +24,6 @@ namespace UnityEngine
             return Mathf.Lerp(from, to, (float)((Now(unscaled) - start) / duration));
         }
 
-        public void SetAlpha(float alpha)
-        {
-            from = to = alpha;
-            duration = 0;
-        }
-
         internal void Fade(float alpha, float time, bool ignoreTimeScale)
         {
             from = GetAlpha();

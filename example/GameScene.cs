@@ -355,7 +355,7 @@ public static class GameScene
 	/// <summary>
 	/// Sets a non-public serialized field, as the engine does from the scene file.
 	/// </summary>
-	static void SetField(object target, string field, object value)
+	public static void SetField(object target, string field, object value)
 	{
 		for (Type t = target.GetType(); t != null; t = t.BaseType)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -46,21 +45,12 @@ public class SoundTests : EngineTest
 		return UnityEngine.Object.Instantiate(ManagerPrefab());
 	}
 
-	internal static void SetField(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-	}
-
 	GameSound Sound(GameSoundGroup group)
 	{
 		GameObject go = new GameObject("Sound");
 		go.AddComponent<AudioSource>().clip = clip;
 		GameSound sound = go.AddComponent<GameSound>();
-		SetField(sound, "_soundGroup", group);
+		GameScene.SetField(sound, "_soundGroup", group);
 		return sound;
 	}
 
@@ -110,7 +100,7 @@ public class SoundTests : EngineTest
 	{
 		AudioClip boom = AudioClip.Create("boom", 44100, 1, 44100, false);
 		GameSound sound = Sound(sfx);
-		SetField(sound.gameObject.AddComponent<GameSoundPass_Random>(), "possibleSounds", new List<GameSoundPass_Random.RandomClip>
+		GameScene.SetField(sound.gameObject.AddComponent<GameSoundPass_Random>(), "possibleSounds", new List<GameSoundPass_Random.RandomClip>
 		{
 			new GameSoundPass_Random.RandomClip { chance = 0f, clip = clip },
 			new GameSoundPass_Random.RandomClip { chance = 5f },
@@ -146,7 +136,7 @@ public class SoundTests : EngineTest
 		{
 			GameObject go = new GameObject("Adjusted");
 			go.AddComponent<AudioSource>().volume = 0.8f;
-			SetField(go.AddComponent<GameSoundAdjustor>(), "_soundGroup", group);
+			GameScene.SetField(go.AddComponent<GameSoundAdjustor>(), "_soundGroup", group);
 			return go.GetComponent<AudioSource>();
 		}
 		AudioSource effect = Adjusted(sfx), tune = Adjusted(music);

@@ -14,16 +14,9 @@ public class EffectTests : EngineTest
 		return Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
 	}
 
-	/// <summary>
-	/// A GameTime with its gameplay TimeGroup, as the game's manager prefab makes it.
-	/// </summary>
 	internal static TimeGroup Gameplay()
 	{
-		GameObject go = new GameObject("GameTime");
-		go.SetActive(false);
-		go.AddComponent<GameTime>().gameplayTime = Engine.CreatePrefab("Gameplay").AddComponent<TimeGroup>();
-		go.SetActive(true);
-		return GameTime.gameplay;
+		return StartGameTime(Engine.CreatePrefab("Gameplay").AddComponent<TimeGroup>());
 	}
 
 	/// <summary>

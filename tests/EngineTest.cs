@@ -54,6 +54,19 @@ public abstract class EngineTest : IDisposable
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 	}
 
+	/// <summary>
+	/// A GameTime whose gameplayTime is the given TimeGroup prefab, as the game's manager prefab
+	/// makes it; returns the gameplay group's scene instance.
+	/// </summary>
+	protected static TimeGroup StartGameTime(TimeGroup gameplayPrefab)
+	{
+		GameObject go = new GameObject("GameTime");
+		go.SetActive(false);
+		go.AddComponent<GameTime>().gameplayTime = gameplayPrefab;
+		go.SetActive(true);
+		return GameTime.gameplay;
+	}
+
 	protected static void Seconds(float seconds)
 	{
 		Engine.Step((int)Math.Round(seconds / Engine.frameTime));

@@ -160,11 +160,7 @@ public class SoundTests : EngineTest
 		// The gameplay TimeGroup carries a TimeGroupSound for Sfx.
 		TimeGroup gameplay = Engine.CreatePrefab("GameplayTime").AddComponent<TimeGroup>();
 		gameplay.gameObject.AddComponent<TimeGroupSound>().timeSoundGroups = new List<GameSoundGroup> { sfx };
-		GameObject time = new GameObject("GameTime");
-		time.SetActive(false);
-		time.AddComponent<GameTime>().gameplayTime = gameplay;
-		time.SetActive(true);
-		GameTime.gameplay.timeScale = 0.8f;
+		StartGameTime(gameplay).timeScale = 0.8f;
 		Engine.Step();
 		Assert.Equal(0.4f, effect.pitch, 4);
 	}

@@ -14,25 +14,22 @@ public class TimeAndPoolTests : EngineTest
 	class Solo : Singleton<Solo> { }
 
 	/// <summary>
-	/// A GameTime prefab whose gameplayTime is a TimeGroup prefab (with TimeGroupUnity), spawned
-	/// into the scene; returns the gameplay group's scene instance.
+	/// The gameplay TimeGroup prefab (with TimeGroupUnity) under the given parent, started by a
+	/// GameTime; returns its scene instance.
 	/// </summary>
-	static TimeGroup StartGameTime(TimeGroup parent)
+	static TimeGroup StartGameplay(TimeGroup parent)
 	{
 		TimeGroup play = Engine.CreatePrefab("GameplayTime").AddComponent<TimeGroup>();
 		play.gameObject.AddComponent<TimeGroupUnity>();
 		play.parentGroup = parent;
-		GameObject time = Engine.CreatePrefab("GameTime");
-		time.AddComponent<GameTime>().gameplayTime = play;
-		Object.Instantiate(time);
-		return GameTime.gameplay;
+		return StartGameTime(play);
 	}
 
 	[Fact]
 	public void S7_GameTimeFollowsTheGameplayGroup()
 	{
 		TimeGroup world = Engine.CreatePrefab("World").AddComponent<TimeGroup>();
-		TimeGroup play = StartGameTime(world);
+		TimeGroup play = StartGameplay(world);
 		world.timeScale = 0.5f;
 		Engine.Step();
 
@@ -49,7 +46,7 @@ public class TimeAndPoolTests : EngineTest
 	[Fact]
 	public void TimeGroupAdjustsFreezesAndCapsFrames()
 	{
-		TimeGroup play = StartGameTime(null);
+		TimeGroup play = StartGameplay(null);
 		play.AdjustTimeScale(0.5f, 1f);
 		Seconds(0.25f);
 		Assert.Equal(0.75f, play.timeScale, 3);

@@ -179,6 +179,7 @@ public class GameMusicManager : BaseManager<GameMusicManager>
 		// A new list is made instead of clearing, so activeMusicPlayers always indexes the layers
 		// of the current music.
 		activeMusicPlayers = new List<MusicPlayer>();
+		currentMusic = null;
 		for (int i = 0; i < musicPlayers.Count; i++)
 		{
 			musicPlayers[i].active = false;

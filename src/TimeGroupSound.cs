@@ -10,6 +10,10 @@ public class TimeGroupSound : MonoBehaviour
 	void Awake()
 	{
 		timeGroup = gameObject.GetComponent<TimeGroup>();
+		for(int i = 0; i < timeSoundGroups.Count; i++)
+		{
+			Singleton.Get<GameSoundManager>().CheckLoaded(timeSoundGroups[i]);
+		}
 	}
 
 	void Update()

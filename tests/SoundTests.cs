@@ -132,6 +132,12 @@ public class SoundTests : EngineTest
 	[Fact]
 	public void S2_GroupChangesReachEveryListeningAdjustor()
 	{
+		// The gameplay TimeGroup carries a TimeGroupSound for Sfx, before any sound uses the group.
+		TimeGroup gameplay = Engine.CreatePrefab("GameplayTime").AddComponent<TimeGroup>();
+		gameplay.gameObject.AddComponent<TimeGroupSound>().timeSoundGroups = new List<GameSoundGroup> { sfx };
+		StartGameTime(gameplay).timeScale = 0.8f;
+		Engine.Step();
+
 		AudioSource Adjusted(GameSoundGroup group)
 		{
 			GameObject go = new GameObject("Adjusted");
@@ -148,7 +154,7 @@ public class SoundTests : EngineTest
 		Assert.Equal(0.4f, tune.volume, 4);
 		master.pitch = 0.5f;
 		music.pitch = 3f;
-		Assert.Equal(0.5f, effect.pitch, 4);
+		Assert.Equal(0.4f, effect.pitch, 4);
 		Assert.Equal(1.5f, tune.pitch, 4);
 		master.muted = true;
 		Assert.True(sfx.muted);
@@ -156,13 +162,6 @@ public class SoundTests : EngineTest
 		master.muted = false;
 		manager.mainVolume = 0.5f;
 		Assert.Equal(0.1f, effect.volume, 4);
-
-		// The gameplay TimeGroup carries a TimeGroupSound for Sfx.
-		TimeGroup gameplay = Engine.CreatePrefab("GameplayTime").AddComponent<TimeGroup>();
-		gameplay.gameObject.AddComponent<TimeGroupSound>().timeSoundGroups = new List<GameSoundGroup> { sfx };
-		StartGameTime(gameplay).timeScale = 0.8f;
-		Engine.Step();
-		Assert.Equal(0.4f, effect.pitch, 4);
 	}
 
 	GameMusicManager MusicManager()
@@ -233,7 +232,8 @@ public class SoundTests : EngineTest
 	public void SoloLayersPlayAloneAndStopMusicFadesOrCuts()
 	{
 		GameMusicManager musicManager = MusicManager();
-		GameMusicManager.PlayMusic(Song(3, 0.5f, true), true, 0);
+		GameMusic song = Song(3, 0.5f, true);
+		GameMusicManager.PlayMusic(song, true, 0);
 		AudioSource[] sources = musicManager.GetComponentsInChildren<AudioSource>();
 		Assert.Equal(new[] { 1f, 0f, 0f }, Volumes(sources));
 
@@ -252,6 +252,11 @@ public class SoundTests : EngineTest
 		GameMusicManager.StopMusic(true);
 		Assert.Equal(new[] { 0f, 0f, 0f }, Volumes(sources));
 		Assert.False(sources[2].isPlaying);
+
+		// The stopped music can be played again.
+		GameMusicManager.PlayMusic(song, true, 0);
+		Assert.True(GameMusicManager.LayerActive(0));
+		Assert.Equal(1f, sources[0].volume);
 	}
 
 	[Fact]

@@ -7,6 +7,7 @@ public abstract class DataFile
 {
 	public DateTime lastSave;
 
+	[field: NonSerialized]
 	public event EventHandler dataDeleted = delegate { };
 
 	//Save name
@@ -30,7 +31,7 @@ public abstract class DataFile
 	{
 		if(deleteable)
 		{
-			dataDeleted(this, null);
+			dataDeleted?.Invoke(this, null);
 		}
 	}
 

@@ -41,7 +41,7 @@ public class DataFileManager : BaseManager<DataFileManager>
 		}
 		else
 		{
-			DataFileHandler newFile = gameObject.AddComponent<DataFileHandler>();
+			DataFileHandler newFile = new GameObject(fileName).AddComponent<DataFileHandler>();
 			newFile.file = new DataFileHandler.Data();
 			newFile.file.name = fileName;
 			newFile.saveIntervalTime = saveIntervalTime;

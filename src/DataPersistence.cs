@@ -66,10 +66,11 @@ public class DataPersistence : BaseManager<DataPersistence>
             instance.dataObjects = new List<DataFile>();
         }
 
+        string fileName = dataObj != null ? dataObj.fileName : new T().fileName;
         for(int c = 0; c < instance.dataObjects.Count; c++)
         {
             DataFile savedFile = instance.dataObjects[c];
-            if(GameUtility.IsOfType(savedFile.GetType(), typeof(T)))
+            if(GameUtility.IsOfType(savedFile.GetType(), typeof(T)) && savedFile.fileName == fileName)
             {
                 return (T)savedFile;
             }

@@ -60,6 +60,8 @@ public class DataTests : EngineTest
 		Make<DataPersistence>();
 		Progress progress = DataPersistence.GetDataFile<Progress>();
 		Assert.Same(progress, DataPersistence.GetDataFile<Progress>());
+		bool progressDeleted = false, optionsDeleted = false;
+		progress.dataDeleted += (s, e) => progressDeleted = true;   // a listener is not saved
 		progress.level = 3;
 		progress.Save();
 		Options options = DataPersistence.GetDataFile<Options>();
@@ -74,7 +76,8 @@ public class DataTests : EngineTest
 		List<DataPersistence.SimpleFile> saved = DataPersistence.GetDataFile<DataPersistence.DataPersistenceFile>().savedFileBasics;
 		Assert.Equal(new[] { "Progress True", "Options False" }, saved.Select(f => f.fileName + " " + f.deletable));
 
-		bool progressDeleted = false, optionsDeleted = false;
+		// The loaded files have no listeners yet.
+		DataPersistence.DeletePersistence();
 		progress.dataDeleted += (s, e) => progressDeleted = true;
 		options.dataDeleted += (s, e) => optionsDeleted = true;
 		DataPersistence.DeletePersistence();
@@ -131,8 +134,22 @@ public class DataTests : EngineTest
 		Assert.Equal(2f, data.pitch);
 	}
 
+	/// <summary>
+	/// A second saved list, of one entry.
+	/// </summary>
+	static PrefabObjList<GameSoundGroupData, GameSoundGroup> Levels()
+	{
+		GameObject go = new GameObject("Levels");
+		go.SetActive(false);
+		PrefabObjList<GameSoundGroupData, GameSoundGroup> levels = go.AddComponent<PrefabObjList<GameSoundGroupData, GameSoundGroup>>();
+		levels.listName = "Levels";
+		levels.prefabList = new List<GameSoundGroup> { Engine.CreatePrefab("Level1").AddComponent<GameSoundGroup>() };
+		go.SetActive(true);
+		return levels;
+	}
+
 	[Fact]
-	public void DataFileAdderSavesWhatDataFileManagerGivesBack()
+	public void DataFileAdderAndDataFileManagerSaveEachFileAndGiveItBack()
 	{
 		Make<DataPersistence>();
 		DataFileHandler handler = Handler();
@@ -141,12 +158,20 @@ public class DataTests : EngineTest
 		GameSoundManager manager = UnityEngine.Object.Instantiate(prefab);
 		manager.CheckLoaded(manager.prefabList[1]);
 		manager.prefabList[1].volume = 0.3f;
+		PrefabObjList<GameSoundGroupData, GameSoundGroup> levels = Levels();
+		levels.data[0].volume = 0.7f;
+		Make<DataFileManager>().AddDataInterface("Progress", levels);
 		Engine.Step();
+		Assert.True(File.Exists(FilePath("Progress")));
 
 		NextRun();
 		manager = SoundTests.Manager();
-		Make<DataFileManager>().AddDataInterface("Settings", manager);
+		levels = Levels();
+		DataFileManager files = Make<DataFileManager>();
+		files.AddDataInterface("Settings", manager);
+		files.AddDataInterface("Progress", levels);
 		Assert.Equal(0.3f, manager.GetDataOfPrefab(manager.prefabList[1]).volume);
+		Assert.Equal(0.7f, levels.data[0].volume);
 	}
 
 	[Fact]

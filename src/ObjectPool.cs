@@ -88,7 +88,7 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
             }
         }
 
-        // When the timer runs out, inactive entries are dropped until the count is back to
+        // When the timer runs out, inactive entries are destroyed and dropped until the count is back to
         // overFlowCount, the peak active count seen. Example: 130 pooled with a peak of 110 drops
         // up to 20 inactive entries.
         if (allowOverFlow && overFlowTimer > 0)
@@ -103,6 +103,7 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
                     {
                         if (!pool[i].gameObject.activeSelf)
                         {
+                            Destroy(pool[i].gameObject);
                             pool.RemoveAt(i);
                             removeCount--;
                             i--;

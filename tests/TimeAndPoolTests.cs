@@ -115,6 +115,7 @@ public class TimeAndPoolTests : EngineTest
 		// The first period keeps its peak of 4 as the floor; the next one trims to maxPoolSize.
 		Seconds(2.2f);
 		Assert.Equal(2, pool.poolSize);
+		Assert.Equal(2, pool.transform.childCount);   // the dropped objects are gone
 		ObjectPoolObj again = bit.Create();
 		Assert.True(again == pool[0] || again == pool[1]);
 		Assert.Equal(2, pool.poolSize);

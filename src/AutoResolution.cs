@@ -211,9 +211,9 @@ public class AutoResolution : MonoBehaviour
 		baseCameraZ = diff.z;
 		
 		// Perspective FOV that shows the same half-height (topOffset) at the background depth:
-		// twice atan(half-height / distance), in degrees.
+		// twice atan(half-height / distance), in degrees. topOffset already holds the zoom.
 		float cameraFOV = (Mathf.Atan(topOffset / Mathf.Abs(baseCameraZ)) * 180 / Mathf.PI) * 2f;
-		useCamera.fieldOfView = cameraFOV / zoom;
+		useCamera.fieldOfView = cameraFOV;
 		
 		lastWidth = Screen.width;
 		lastHeight = Screen.height;

@@ -227,5 +227,10 @@ public class InputTests : EngineTest
 		Engine.Step();
 		Assert.Equal(Vector3.one * 2, scaled.transform.localScale);
 		Assert.Equal(new Vector3(14, 1, 10), far.transform.position);
+
+		// The perspective view shows the zoomed half-height (4.5 / 2) at the AutoResolution's depth.
+		res.zoom = 2f;
+		Engine.Step();
+		Assert.Equal(2f * Mathf.Atan(2.25f / 10f) * Mathf.Rad2Deg, res.useCamera.fieldOfView, 3);
 	}
 }

@@ -23,7 +23,7 @@ public class ChancedSelection : ChancedSelect
     }
     /// <summary>
     /// Weighted pick over selectable options. Example: chances 1 and 3 give a total of 4. A marker
-    /// below 1 picks the first (25%), otherwise the second (75%). Returns default when nothing is
+    /// up to 1 picks the first (25%), otherwise the second (75%). Returns default when nothing is
     /// selectable.
     /// </summary>
     public static T GetSelection<T>(List<T> options, object caller) where T : ChancedSelect
@@ -47,7 +47,7 @@ public class ChancedSelection : ChancedSelect
             if (options[i].CanSelect(caller))
             {
                 curOdds += options[i].GetChance();
-                if (randMarker < curOdds)
+                if (randMarker <= curOdds)
                 {
                     return options[i];
                 }

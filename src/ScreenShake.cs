@@ -70,6 +70,7 @@ public class ScreenShake : MonoBehaviour
         {
             frequency = original.frequency;
             strength = original.strength;
+            strengthYMult = original.strengthYMult;
             directional = original.directional;
             direction = original.direction;
             maxTime = original.maxTime;

@@ -119,9 +119,10 @@ public class ValueTests : EngineTest
 	{
 		ScreenShake cam = Make<ScreenShake>();
 		cam.knockbackEnabled = true;   // knockBackRestore 0: the offset holds
-		ScreenShake.ShakeAll(new ScreenShake.ShakeData { strength = 1, maxTime = 0.5f });
+		ScreenShake.ShakeAll(new ScreenShake.ShakeData { strength = 1, maxTime = 0.5f, strengthYMult = 0 });
 		Seconds(0.4f);
-		Assert.InRange(Offset(cam), 1e-6f, 1.42f);
+		Assert.InRange(Offset(cam), 1e-6f, 1f);
+		Assert.Equal(0f, cam.transform.localPosition.y);
 		Seconds(0.2f);
 		Assert.Equal(Vector3.zero, cam.transform.localPosition);
 
@@ -185,6 +186,8 @@ public class ValueTests : EngineTest
 		List<ChancedSelection> picks = Enumerable.Range(0, 1000).Select(i => ChancedSelection.GetSelection(options, "player")).ToList();
 		Assert.Equal(1000, picks.Count(p => p == rare || p == common));
 		Assert.InRange(picks.Count(p => p == common), 650, 850);
+		Random.InitState(659178);   // the first draw is the top of the range
+		Assert.Same(common, ChancedSelection.GetSelection(options, "player"));
 	}
 
 	[Fact]

@@ -21,7 +21,7 @@ public class LineRender2D : ObjectPoolObj
     public static void RenderLine(SpriteRenderer line, float width, Vector2 start, Vector2 end)
     {
         line.transform.position = (start + end) / 2;
-        line.transform.rotation = Quaternion.Euler(0, 0, GameUtility.GetAngle(end - start));
+        line.transform.rotation = Quaternion.Euler(0, 0, -GameUtility.GetAngle(end - start));
 
         Vector3 scale = line.transform.localScale;
         scale.x = width / line.sprite.rect.width;

@@ -57,7 +57,7 @@ public class NodedUIBar : MonoBehaviour
 
         for (int i = 0; i < nodes.Count; i++)
         {
-            float nodeProgress = valueProgress - (i + 1);
+            float nodeProgress = valueProgress - i;
 
             // Update sprite
 
@@ -76,7 +76,7 @@ public class NodedUIBar : MonoBehaviour
             {
                 for (int j = 0; j < nodeFillSprites.Count; j++)
                 {
-                    float progress = j / nodeFillSprites.Count;
+                    float progress = (float)j / nodeFillSprites.Count;
                     if (nodeProgress >= progress)
                     {
                         nodeSprite = nodeFillSprites[j];

@@ -283,8 +283,8 @@ public class EffectTests : EngineTest
 	[Fact]
 	public void S14_NodedUIBar_ShowsNodesPerValueAndPlaysFillSounds()
 	{
-		Sprite empty = Blank(), full = Blank();
-		NodedUIBar bar = NodedBar(empty, full);
+		Sprite empty = Blank(), part = Blank(), full = Blank();
+		NodedUIBar bar = NodedBar(empty, part, full);
 		Transform first = bar.nodeRenderers[0].transform;
 
 		SetValue(bar, 0.5f);
@@ -300,6 +300,9 @@ public class EffectTests : EngineTest
 		Assert.Same(empty, bar.nodeRenderers[0].sprite);
 		Assert.Same(empty, bar.nodeRenderers[1].sprite);
 		Assert.Equal("fill,fill,empty,empty", Played());
+		SetValue(bar, 0.25f);   // the first node half full
+		Assert.Same(part, bar.nodeRenderers[0].sprite);
+		Assert.Same(empty, bar.nodeRenderers[1].sprite);
 	}
 
 	[Fact]
@@ -325,5 +328,9 @@ public class EffectTests : EngineTest
 		Assert.Equal(new Vector3(1, -1, 0), line.position);
 		Assert.Equal(new Vector3(2, 0.04f, 1), line.localScale);
 		Assert.Equal(180f, Mathf.Abs(Signed(line.eulerAngles.z)), 3);
+
+		render.pointB.position = new Vector3(4, 5, 0);   // along the segment (3, 4)
+		render.PoolObjUpdate(0.1f);
+		Assert.Equal(-36.87f, Signed(line.eulerAngles.z), 2);
 	}
 }

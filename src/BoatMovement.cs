@@ -57,6 +57,9 @@ public class BoatMovement : MonoBehaviour
         {
             moveUp = true;
         }
+        Vector3 bobPosition = boat.transform.position;
+        bobPosition.y = Ypos;
+        boat.transform.position = bobPosition;
 
         if (boat.transform.position.x < Xmin)
         {
@@ -69,7 +72,6 @@ public class BoatMovement : MonoBehaviour
             canMoveRight = false;
         }
 
-        // The Y bob is only applied through the target's y, as the boat moves toward the target.
         if (canMoveLeft)
         {
             canMoveRight = false;

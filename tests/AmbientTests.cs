@@ -93,7 +93,7 @@ public class AmbientTests : EngineTest
 			// Faces its direction: 90 going left, 270 going right.
 			Assert.Equal(p.x < last.x ? 90f : 270f, boat.transform.eulerAngles.y);
 			minX = Mathf.Min(minX, p.x); maxX = Mathf.Max(maxX, p.x);
-			minY = Mathf.Min(minY, boat.Ypos); maxY = Mathf.Max(maxY, boat.Ypos);
+			minY = Mathf.Min(minY, p.y); maxY = Mathf.Max(maxY, p.y);
 			last = p;
 		}
 		Assert.InRange(minX, -2.1f, -2f);

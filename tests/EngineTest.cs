@@ -14,9 +14,14 @@ using Xunit;
 public abstract class EngineTest : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "shockwave-tests-" + Guid.NewGuid().ToString("N"));
+	// The exceptions the scripts threw, which the engine writes to standard error: none, unless a
+	// test takes them out.
+	protected readonly StringWriter errors = new StringWriter();
+	readonly TextWriter standardError = Console.Error;
 
 	protected EngineTest()
 	{
+		Console.SetError(errors);
 		Engine.Reset();
 		Singleton.singletons.Clear();
 		AutoInstancer.instances.Clear();
@@ -37,8 +42,11 @@ public abstract class EngineTest : IDisposable
 
 	public void Dispose()
 	{
+		string thrown = errors.ToString();
+		Console.SetError(standardError);
 		Engine.Reset();
 		if (Directory.Exists(dataPath)) { Directory.Delete(dataPath, true); }
+		Assert.Equal("", thrown);
 	}
 
 	static void SetStatic(Type type, string name, object value)

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -221,10 +220,11 @@ namespace UnityEngine
             if (m != null) { Invoke(m, c, args); }
         }
 
+        // A script's exception is written to the log (standard error) and the frame goes on.
         static void Invoke(MethodInfo m, object target, object[] args)
         {
             try { m.Invoke(target, args); }
-            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
         }
 
         static void Broadcast(string name)
@@ -452,10 +452,11 @@ namespace UnityEngine
             if (co.stopped || co.finished) { return; }
             bool more;
             try { more = co.routine.MoveNext(); }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.Error.WriteLine(e);
                 Finish(co);
-                throw;
+                return;
             }
             if (!more)
             {

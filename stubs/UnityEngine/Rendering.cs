@@ -96,6 +96,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    [Serializable]
     public struct Keyframe
     {
         public float time, value;
@@ -112,6 +113,7 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
         public float Evaluate(float time)

@@ -25,6 +25,7 @@ public static class Program
 			string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0 || words[0].StartsWith("#")) { continue; }
 			int frames;
+			float value;
 			if (words[0] == "quit") { break; }
 			else if (int.TryParse(words[0], out frames))
 			{
@@ -35,7 +36,7 @@ public static class Program
 				}
 			}
 			else if ((words[0] == "press" || words[0] == "release") && words.Length == 2) { SetInput(words[1], words[0] == "press"); }
-			else if (words[0] == "axis" && words.Length == 3) { Input.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); }
+			else if (words[0] == "axis" && words.Length == 3 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) { Input.SetAxis(words[1], value); }
 			else { Console.WriteLine("? " + line + "  (commands: N | press NAME | release NAME | axis NAME VALUE | quit)"); }
 		}
 		if (!Engine.quit) { Application.Quit(); }

@@ -92,8 +92,8 @@ public static class GameScene
 
 		Make("ScoreManager").AddComponent<ScoreManager>();
 
-		// The level: a floor with a low wall in its middle, kill triggers around it and a
-		// teleport trigger that an item falls into.
+		// The level: a floor with a low wall in its middle, kill triggers around it that also
+		// teleport items, and a teleport trigger that an item falls into.
 		ShockwaveLevel level = Make("Level").AddComponent<ShockwaveLevel>();
 		level.itemRelocateA = Make("RelocateA", level.transform, -2, 4).transform;
 		level.itemRelocateB = Make("RelocateB", level.transform, 2, 4).transform;
@@ -105,6 +105,7 @@ public static class GameScene
 			KillPlayerTrigger kill = box.gameObject.AddComponent<KillPlayerTrigger>();
 			kill.hitMask = 1 << PlayerLayer;
 			kill.outOfScreenBlast = true;
+			box.gameObject.AddComponent<TeleportTrigger>().hitMask = 1 << ItemLayer;
 		}
 		Box("TeleportTrigger", level.transform, 8, -3, 3, 2, 0, true).gameObject.AddComponent<TeleportTrigger>().hitMask = 1 << ItemLayer;
 		BoxCollider2D crate = Box("Crate", null, 8, 3, 0.8f, 0.8f, ItemLayer, false);

@@ -381,6 +381,12 @@ public class GameTests : EngineTest
 		Assert.InRange(crate.position.x, a, b);
 		Assert.Equal(4f, crate.position.y, 1);
 		Assert.InRange(crate.GetComponent<Rigidbody2D>().velocity.y, -0.5f, 0f);
+
+		// Thrown off the left side, it is put back between the markers as well.
+		crate.GetComponent<Rigidbody2D>().velocity = new Vector2(-40, 5);
+		Seconds(0.4f);
+		Assert.InRange(crate.position.x, a, b);
+		Assert.InRange(crate.position.y, 2f, 4f);
 	}
 
 	[Fact]

@@ -88,9 +88,9 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
             }
         }
 
-        // When the timer runs out, inactive entries are destroyed and dropped until the count is back to
-        // overFlowCount, the peak active count seen. Example: 130 pooled with a peak of 110 drops
-        // up to 20 inactive entries.
+        // When the timer runs out, inactive entries are destroyed and dropped until the count is
+        // back to overFlowCount, the peak active count seen. Example: 130 pooled with a peak of 110
+        // drops up to 20 inactive entries.
         if (allowOverFlow && overFlowTimer > 0)
         {
             overFlowTimer -= timePassed;

@@ -86,7 +86,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in sceneObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null) { DestroyNow(go, true); }
+                if (!go.destroyed && go.transform.parent == null) { DestroyNow(go); }
             }
             foreach (GameObject prefab in prefabs) { MarkDestroyed(prefab); }
             sceneObjects.Clear();
@@ -126,7 +126,7 @@ namespace UnityEngine
             }
             foreach (GameObject go in sceneObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null && !go.kept) { DestroyNow(go, false); }
+                if (!go.destroyed && go.transform.parent == null && !go.kept) { DestroyNow(go); }
             }
             Time.timeSinceLevelLoad = 0;
             activeScene = index;
@@ -348,40 +348,30 @@ namespace UnityEngine
                 foreach (Object obj in batch)
                 {
                     if (obj.destroyed) { continue; }
-                    if (obj is GameObject) { DestroyNow((GameObject)obj, false); }
-                    else { DestroyComponent((Component)obj, false); }
+                    if (obj is GameObject) { DestroyNow((GameObject)obj); }
+                    else { DestroyComponent((Component)obj); }
                 }
             }
         }
 
-        static void DestroyNow(GameObject go, bool quiet)
+        static void DestroyNow(GameObject go)
         {
-            foreach (Component c in go.components.ToArray()) { DestroyComponent(c, quiet); }
-            foreach (Transform child in go.transform.children.ToArray()) { DestroyNow(child.gameObject, quiet); }
+            foreach (Component c in go.components.ToArray()) { DestroyComponent(c); }
+            foreach (Transform child in go.transform.children.ToArray()) { DestroyNow(child.gameObject); }
             go.destroyed = true;
             sceneObjects.Remove(go);
             Transform parent = go.transform.parent;
             if (parent != null && !parent.destroyed) { parent.children.Remove(go.transform); }
         }
 
-        static void DestroyComponent(Component c, bool quiet)
+        static void DestroyComponent(Component c)
         {
             if (c.destroyed) { return; }
-            try
-            {
-                Disable(c);
-                if (c.awoken) { Send(c, "OnDestroy"); }
-            }
-            catch (Exception)
-            {
-                if (!quiet) { throw; }
-            }
-            finally
-            {
-                c.destroyed = true;
-                sceneComponents.Remove(c);
-                if (!(c is Transform)) { c.owner.components.Remove(c); }
-            }
+            Disable(c);
+            if (c.awoken) { Send(c, "OnDestroy"); }
+            c.destroyed = true;
+            sceneComponents.Remove(c);
+            if (!(c is Transform)) { c.owner.components.Remove(c); }
         }
 
         static void MarkDestroyed(GameObject go)

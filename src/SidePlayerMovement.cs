@@ -262,7 +262,7 @@ public class SidePlayerMovement : MonoBehaviour
 				// wallJumpAfterTime.
 				if (wallJumpLimitAirControl && wallJumpAfterTimer > 0)
 				{
-					useAirControl *= wallJumpAfterTimer / wallJumpAfterTime;
+					useAirControl *= 1f - wallJumpAfterTimer / wallJumpAfterTime;
 				}
 
 				if (doubleJumpAirControlTimer > 0)

@@ -211,7 +211,8 @@ public class GameTests : EngineTest
 		Assert.InRange(p1.position.x, -0.8f, -0.6f);
 		Assert.True(shook);
 
-		// A jump up along the wall, then A again in the air pushes away from it.
+		// A jump up along the wall, then A again in the air pushes away from it; the stick held
+		// toward the wall gets its air control back only gradually.
 		Input.SetAxis("X360P1_LeftHorizontal", 0);
 		Seconds(0.5f);
 		Tap("X360P1_A");
@@ -219,7 +220,7 @@ public class GameTests : EngineTest
 		Engine.Step(6);
 		Tap("X360P1_A");
 		Engine.Step(10);
-		Assert.True(p1.position.x < -1.2f);
+		Assert.True(p1.position.x < -1.65f);
 
 		// Landing shakes the screen.
 		Input.SetAxis("X360P1_LeftHorizontal", 0);

@@ -34,6 +34,7 @@ public class CanvasManager : Singleton<CanvasManager>
     public GameObject CreditsPanel;
     #endregion
     private GameState _currentGameState;
+    private bool _inTransition;
 
     void Awake()
     {
@@ -49,8 +50,9 @@ public class CanvasManager : Singleton<CanvasManager>
     public void Update()
     {
         // The checks are separate ifs, not else-ifs, but each transition only changes
-        // _currentGameState after its fade, so one press fires at most one of them.
-        if (Input.GetKeyDown(KeyCode.Space))
+        // _currentGameState after its fade, so one press fires at most one of them; presses
+        // during a fade are ignored.
+        if (Input.GetKeyDown(KeyCode.Space) && !_inTransition)
         {
             if (_currentGameState == GameState.Menu)
                 MenuToPlay();
@@ -186,6 +188,7 @@ public class CanvasManager : Singleton<CanvasManager>
     {
         //set state
         X360InputManager.ButtonChanged -= InMenu_ButtonChanged;
+        _inTransition = true;
 
         //do fade
         StartCoroutine(MenuToPlayFade());
@@ -200,6 +203,7 @@ public class CanvasManager : Singleton<CanvasManager>
 
         //set state
         _currentGameState = GameState.GamePlay;
+        _inTransition = false;
 
         X360InputManager.ButtonChanged += InGamePlay_ButtonChanged;
     }
@@ -209,6 +213,7 @@ public class CanvasManager : Singleton<CanvasManager>
     {
         //set state
         X360InputManager.ButtonChanged -= InGamePlay_ButtonChanged;
+        _inTransition = true;
         //do fade
         StartCoroutine(PlayToOverFade());
     }
@@ -221,6 +226,7 @@ public class CanvasManager : Singleton<CanvasManager>
 
         //set state
         _currentGameState = GameState.GameOver;
+        _inTransition = false;
 
         // Delays accepting input so a button held from the match does not skip the game-over
         // screen at once.
@@ -233,6 +239,9 @@ public class CanvasManager : Singleton<CanvasManager>
     {
         //set state
         X360InputManager.ButtonChanged -= InGameOver_ButtonChanged;
+        _inTransition = true;
+        // Stops the game-over delay, so its handler is not added to the reloaded scene's event.
+        StopAllCoroutines();
 
         //do fade
         BlackPanel.SetActive(true);
@@ -251,6 +260,7 @@ public class CanvasManager : Singleton<CanvasManager>
     {
         //set state
         X360InputManager.ButtonChanged -= InMenu_ButtonChanged;
+        _inTransition = true;
 
         //do fade
         StartCoroutine(MenuToCreditsFade());
@@ -264,6 +274,7 @@ public class CanvasManager : Singleton<CanvasManager>
 
         //set state
         _currentGameState = GameState.Credits;
+        _inTransition = false;
 
         // Same delay as game over, so the press that opened credits cannot close them straight
         // away.
@@ -276,6 +287,9 @@ public class CanvasManager : Singleton<CanvasManager>
     {
         //set state
         X360InputManager.ButtonChanged -= InCredits_ButtonChanged;
+        _inTransition = true;
+        // Stops the credits delay, so its handler is not added once the menu is back.
+        StopAllCoroutines();
 
         //do fade
         StartCoroutine(CreditsToMenuFade());
@@ -289,6 +303,7 @@ public class CanvasManager : Singleton<CanvasManager>
 
         //set state
         _currentGameState = GameState.Menu;
+        _inTransition = false;
 
         // Resubscribes the menu handler and re-highlights the remembered option.
         InitilializeMenu();

@@ -27,6 +27,14 @@ public class GameTests : EngineTest
 		Engine.Step();
 	}
 
+	static void Space()
+	{
+		Input.SetKey(KeyCode.Space, true);
+		Engine.Step();
+		Input.SetKey(KeyCode.Space, false);
+		Engine.Step();
+	}
+
 	/// <summary>
 	/// Holds a stick axis for a few frames (one menu step however long), then centres it.
 	/// </summary>
@@ -132,14 +140,20 @@ public class GameTests : EngineTest
 		string[] shows = { "GamePlayPanel", "GameOverPanel", "MenuPanel" };
 		for (int i = 0; i < 3; i++)
 		{
-			Input.SetKey(KeyCode.Space, true);
-			Engine.Step();
-			Input.SetKey(KeyCode.Space, false);
-			Seconds(1f);
+			Space();
+			// A second press during the menu's fade is ignored.
+			if (i == 0) { Engine.Step(); Space(); }
+			// The last press comes just before game over starts taking A.
+			Seconds(i == 1 ? 2.25f : 1f);
 			Assert.True(Shown(shows[i]));
 			Assert.Equal(i == 1, GameObject.Find("GameOverPanel") != null);
 		}
 		Assert.NotEqual(menu, GameObject.Find("MenuPanel"));
+		// No handler of the old scene is left to answer the pad.
+		Tap("X360P1_Start");
+		Tap("X360P1_A");
+		Seconds(1f);
+		Assert.True(Shown("GamePlayPanel"));
 	}
 
 	[Fact]
@@ -160,6 +174,17 @@ public class GameTests : EngineTest
 		Assert.Null(GameObject.Find("CreditsPanel"));
 		Assert.True(Shown("MenuPanel"));
 		Assert.Equal("Options", Highlighted());
+
+		// Space leaves the credits before the delay is over; A in the menu then starts the match alone.
+		Tap("X360P1_A");
+		Seconds(1f);
+		Space();
+		Seconds(3f);
+		Stick("X360P1_LeftVertical", -1);
+		Tap("X360P1_A");
+		Seconds(1f);
+		Assert.Null(GameObject.Find("MenuPanel"));
+		Assert.True(Shown("GamePlayPanel"));
 	}
 
 	[Fact]

@@ -69,9 +69,9 @@ public class GamePlayStateManager : MonoBehaviour
         matchCountText.text = matchCounter.ToString("0");
 
         soundState = 4;
-        // The alarm beeps as the timer passes each whole second below 11: at 10.x, 9.x and so on
+        // The alarm beeps as the timer passes each whole second below 10: at 9.x, 8.x and so on
         // down to 0.
-        alarmState = 11 ;
+        alarmState = 10 ;
     }
 
     void Update ()
@@ -195,13 +195,15 @@ public class GamePlayStateManager : MonoBehaviour
                 }
             }
         }
-        // Runs every frame from -1 to -2, so EnableComponents and onGameStart fire repeatedly in
-        // that window.
+        // Runs every frame from -1 to -2; EnableComponents and onGameStart fire on the first.
         if(countDown <= -1)
         {
-            start = true;
             go.transform.position = resetPositionGo;
-            EnableComponents();
+            if (!start)
+            {
+                EnableComponents();
+            }
+            start = true;
         }
     }
 

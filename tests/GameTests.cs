@@ -349,8 +349,8 @@ public class GameTests : EngineTest
 		Assert.Equal(0, early);
 		Assert.True(beats > 20, "the timer's heartbeat does not pulse under 10.5 s");
 		Assert.True(tenths);
-		// An alarm as the timer passes each second from 11 down, then the end buzz.
-		Assert.Equal(12, sounds);
+		// An alarm as the timer passes each second under 10, then the end buzz.
+		Assert.Equal(11, sounds);
 		Assert.Equal("0", timer.text);
 		Assert.False(Find<PlayerWaveWeapon>("P1").enabled);
 		Assert.True(Shown("GameOverPanel"));

@@ -161,8 +161,8 @@ public class SidePlayerMovement : MonoBehaviour
 			jumpHeldDown = false;
 		}
 		
-		// A move lock zeroes every timer and makes the body kinematic, so nothing carries over
-		// when the lock lifts.
+		// A move lock zeroes every timer, the jump boost and the sampled velocity and makes the
+		// body kinematic, so nothing carries over when the lock lifts.
 		if (isMoveLocked)
 		{
 			moveDir = 0f;
@@ -177,7 +177,9 @@ public class SidePlayerMovement : MonoBehaviour
 			wallJumpAfterTimer = 0f;
 			wallJumpFreeTimer = 0f;
 			noJumpDelayTimer = 0f;
+			jumpBoost = 0f;
 
+			velocity = Vector2.zero;
 			playerPhysics.velocity = Vector3.zero;
 			playerPhysics.isKinematic = true;
 		}

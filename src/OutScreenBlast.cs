@@ -25,4 +25,10 @@ public class OutScreenBlast : MonoBehaviour
         // others.
         sphereRender.material.color = GameUtility.SetAlpha(sphereRender.material.color, 1 - percentage);
     }
+
+    void OnDestroy()
+    {
+        // The copy goes with the blast.
+        Destroy(sphereRender.material);
+    }
 }

@@ -349,7 +349,8 @@ namespace UnityEngine
                 {
                     if (obj.destroyed) { continue; }
                     if (obj is GameObject) { DestroyNow((GameObject)obj); }
-                    else { DestroyComponent((Component)obj); }
+                    else if (obj is Component) { DestroyComponent((Component)obj); }
+                    else { obj.destroyed = true; }
                 }
             }
         }

@@ -148,9 +148,9 @@ public class GameSoundManager : PrefabObjList<GameSoundGroupData, GameSoundGroup
 			cacheEntry = AddNewCacheEntry(sound);
 		}
 		
-		// Each sound plays on a pooled player placed at the position.
+		// Each sound plays on a pooled player placed at the position; none when that pool is full.
 		GameSoundPlayer player = soundPlayer.CreateAndPlace<GameSoundPlayer>(position, Quaternion.identity);
-		player.InitSound(sound, cacheEntry);
+		if (player != null) { player.InitSound(sound, cacheEntry); }
 
 		return player;
 	}

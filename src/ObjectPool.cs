@@ -223,8 +223,9 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
         }
         else
         {
+            // Null when the pool is full and may not overflow.
             objPool = CreateNewPoolObject();
-            objPool.gameObject.SetActive(true);
+            if (objPool != null) { objPool.gameObject.SetActive(true); }
             return objPool;
         }
     }

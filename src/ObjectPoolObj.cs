@@ -10,7 +10,7 @@ public class ObjectPoolObj : MonoBehaviour
     protected ObjectPool homePool;
     /// <summary>
     /// Resolves the owning pool. It prefers the pool that created this object, then the prefabPool
-    /// route. RawCreate returns null when this yields null.
+    /// route. RawCreate returns null when this yields null or the pool is full.
     /// </summary>
     public ObjectPool pool
     {
@@ -40,6 +40,7 @@ public class ObjectPoolObj : MonoBehaviour
         if (pool == null) { return null; }
 
         ObjectPoolObj obj = pool.Pull();
+        if (obj == null) { return null; }
         obj.transform.position = position;
         obj.transform.rotation = rotation;
         obj.CopyPrefab(this);

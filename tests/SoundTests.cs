@@ -93,6 +93,11 @@ public class SoundTests : EngineTest
 		manager.mainVolume = 1f;
 		manager.soundEnabled = false;
 		Assert.Null(sound.Play());
+		// A full player pool that may not overflow plays nothing.
+		manager.soundEnabled = true;
+		player.pool.allowOverFlow = false;
+		player.pool.maxPoolSize = 1;
+		Assert.Null(sound.Play());
 	}
 
 	[Fact]

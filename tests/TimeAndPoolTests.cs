@@ -98,6 +98,13 @@ public class TimeAndPoolTests : EngineTest
 		Assert.False(a.gameObject.activeSelf);
 		Assert.Equal(0, pool.activeAmount);
 		Assert.Equal(2, pool.poolSize);
+
+		// A full pool that may not overflow gives no object.
+		pool.allowOverFlow = false;
+		pool.maxPoolSize = 2;
+		bit.Create();
+		bit.Create();
+		Assert.Null(bit.Create());
 	}
 
 	[Fact]

@@ -43,7 +43,8 @@ public class AutoInstancer
 
 	public static T Get<T>(T prefab) where T : MonoBehaviour, AutoInstance
 	{
-		if(instances.ContainsKey(prefab) && instances[prefab] != null)
+		// Compared as T, so a destroyed instance counts as null and is replaced below.
+		if(instances.ContainsKey(prefab) && (T)instances[prefab] != null)
 		{
 			return (T)instances[prefab];
 		}
@@ -59,7 +60,7 @@ public class AutoInstancer
 			sceneInstance = CreateSceneInstance(prefab);
 		}
 
-		instances.Add(prefab, sceneInstance);
+		instances[prefab] = sceneInstance;
 		return sceneInstance;
 	}
 

@@ -105,6 +105,11 @@ public class TimeAndPoolTests : EngineTest
 		bit.Create();
 		bit.Create();
 		Assert.Null(bit.Create());
+
+		// A destroyed scene instance is replaced by a new one.
+		Object.Destroy(pool.gameObject);
+		Engine.Step();
+		Assert.True(bit.Create().pool != null);
 	}
 
 	[Fact]

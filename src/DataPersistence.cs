@@ -103,6 +103,9 @@ public class DataPersistence : BaseManager<DataPersistence>
 			catch(Exception)
 			{
 				Debug.Log("Loading failed for file: " + dataObj.fileName);
+				// The unreadable file is kept aside, so saving the new data does not lose it.
+				file.Close();
+				File.Copy(filePath, filePath + ".bak", true);
 			}
 
 			file.Close();

@@ -92,13 +92,15 @@ public class DataTests : EngineTest
 	}
 
 	[Fact]
-	public void AnUnreadableFileLoadsAsNew()
+	public void AnUnreadableFileLoadsAsNewAndIsKeptAside()
 	{
 		File.WriteAllText(FilePath("Progress"), "not a save");
 		Make<DataPersistence>();
 		Progress progress = DataPersistence.GetDataFile<Progress>();
 		Assert.NotNull(progress);
 		Assert.Equal(0, progress.level);
+		progress.Save();
+		Assert.Equal("not a save", File.ReadAllText(FilePath("Progress") + ".bak"));
 	}
 
 	[Fact]

@@ -93,12 +93,24 @@ public class GameSoundAdjustor : MonoBehaviour
             soundGroup.ListenToUpdate(SoundChanged);
             linkedGroup = true;
 		}
+		else if (soundGroup == null && !linkedGroup && Singleton.Get<GameSoundManager>() != null)
+		{
+			// With no group, only the main volume and pitch changes are listened to.
+			Singleton.Get<GameSoundManager>().mainSoundChanged += SoundChanged;
+			linkedGroup = true;
+		}
 	}
 	protected void UnlinkFromSoundGroup()
 	{
 		if (soundGroup != null && linkedGroup)
 		{
 			soundGroup.UnlistenToUpdate(SoundChanged);
+			linkedGroup = false;
+		}
+		else if (soundGroup == null && linkedGroup)
+		{
+			GameSoundManager soundManager = Singleton.Get<GameSoundManager>();
+			if (soundManager != null) { soundManager.mainSoundChanged -= SoundChanged; }
 			linkedGroup = false;
 		}
 	}

@@ -150,7 +150,7 @@ public class SoundTests : EngineTest
 			GameScene.SetField(go.AddComponent<GameSoundAdjustor>(), "_soundGroup", group);
 			return go.GetComponent<AudioSource>();
 		}
-		AudioSource effect = Adjusted(sfx), tune = Adjusted(music);
+		AudioSource effect = Adjusted(sfx), tune = Adjusted(music), plain = Adjusted(null);
 		Engine.Step();
 
 		master.volume = 0.5f;
@@ -167,6 +167,7 @@ public class SoundTests : EngineTest
 		master.muted = false;
 		manager.mainVolume = 0.5f;
 		Assert.Equal(0.1f, effect.volume, 4);
+		Assert.Equal(0.4f, plain.volume, 4);
 	}
 
 	GameMusicManager MusicManager()

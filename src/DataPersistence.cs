@@ -127,8 +127,14 @@ public class DataPersistence : BaseManager<DataPersistence>
 
         dataObject.lastSave = System.DateTime.Now;
 
-        bf.Serialize(file, dataObject);
-        file.Close();
+        try
+        {
+            bf.Serialize(file, dataObject);
+        }
+        finally
+        {
+            file.Close();
+        }
 
         instance.RememberSavedFile(dataObject);
 

@@ -33,9 +33,10 @@ public class HoverEffect : MonoBehaviour, IEffect {
 		}
 	}
 
+	// The first enable comes before Start has set the target; Start plays that time.
 	void OnEnable()
 	{
-		if (PlayOnAwake)
+		if (PlayOnAwake && _target != null)
 		{
 			StartEffect();
 		}

@@ -107,10 +107,7 @@ public class EffectTests : EngineTest
 		prefab.LerpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.9f), new Keyframe(1, 1));
 		prefab.PlayOnAwake = true;
 
-		// The hover from OnEnable comes before Start sets the target and fails; the one from Start runs.
 		HoverEffect hover = Object.Instantiate(prefab, new Vector3(2, 3, 0), Quaternion.identity);
-		Assert.StartsWith("System.NullReferenceException", errors.ToString());
-		errors.GetStringBuilder().Clear();
 		Engine.Step(15);
 		Assert.InRange(hover.transform.position.y, 3.85f, 3.95f);
 		float peak = 0f;

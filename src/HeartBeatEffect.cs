@@ -38,8 +38,8 @@ public class HeartBeatEffect : MonoBehaviour, IEffect {
 	}
 
 	/// <summary>
-	/// Start size is recaptured on enable, so a disable mid-beat makes the enlarged scale the new
-	/// base.
+	/// Start size is recaptured on enable; OnDisable puts the scale back first, so a disable
+	/// mid-beat leaves no growth.
 	/// </summary>
 	void OnEnable() 
 	{
@@ -53,6 +53,7 @@ public class HeartBeatEffect : MonoBehaviour, IEffect {
 
 	void OnDisable()
 	{
+		_target.transform.localScale = _startSize;
 		StopAllCoroutines();
 	}
 

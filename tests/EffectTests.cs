@@ -96,6 +96,13 @@ public class EffectTests : EngineTest
 		Vector3 held = t.localScale;
 		Seconds(1f);
 		Assert.Equal(held, t.localScale);
+
+		beat.StartEffect();
+		Engine.Step(2);
+		beat.enabled = false;   // mid-beat: the start size stays the base
+		beat.enabled = true;
+		Engine.Step(8);
+		Assert.Equal(Vector3.one, t.localScale);
 	}
 
 	[Fact]

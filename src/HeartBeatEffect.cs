@@ -31,7 +31,8 @@ public class HeartBeatEffect : MonoBehaviour, IEffect {
 	void Start()
 	{
 		InitTarget();
-		if (PlayOnAwake)
+		// With Continious, OnEnable has started the beat already.
+		if (PlayOnAwake && !Continious)
 		{
 			StartBeatCoroutine();
 		}

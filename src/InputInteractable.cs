@@ -117,9 +117,17 @@ public class InputInteractable : MonoBehaviour
 		if(touch == currentTouch)
 		{
 			// Dragging off the collider ends hover, and the interaction too unless
-			// keepInteractHoverOff is set.
+			// keepInteractHoverOff is set; dragging back on then hovers again.
 			if(!CheckInteractableScreenHit(touch.position))
-				HoverInteractionEnd();
+			{
+				if(hovering)
+					HoverInteractionEnd();
+			}
+			else if(!hovering)
+			{
+				hovering = true;
+				hoverStart(this,null);
+			}
 		}
 		
 		// Returns false so updates keep going to every handler and no touch end is forced on
@@ -129,6 +137,7 @@ public class InputInteractable : MonoBehaviour
 	
 	protected virtual void HoverInteractionEnd()
 	{
+		hovering = false;
 		hoverEnd(this, null);
 		if(!keepInteractHoverOff)
 			InteractionEnd();

@@ -166,6 +166,16 @@ public class InputTests : EngineTest
 		Mouse(100, 100, true);
 		Mouse(100, 100, false);
 		Assert.Equal(new[] { "hover", "start", "unhover", "end" }, log);
+
+		// Kept on when dragged off: hover ends once and starts again on the way back.
+		log.Clear();
+		button.keepInteractHoverOff = true;
+		Mouse(640, 540, true);
+		Mouse(100, 100, true);
+		Mouse(100, 100, true);
+		Mouse(640, 540, true);
+		Mouse(640, 540, false);
+		Assert.Equal(new[] { "hover", "start", "unhover", "hover", "end", "release" }, log);
 	}
 
 	/// <summary>

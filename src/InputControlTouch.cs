@@ -147,7 +147,7 @@ public class InputControlTouch : BaseManager<InputControlTouch>
 
 			if(unfound)
 			{
-				touches[i].TouchEnded();
+				EndTouch(touches[i]);
 				touches.RemoveAt(i);
 				i--;
 			}

@@ -176,6 +176,12 @@ public class InputTests : EngineTest
 		Mouse(640, 540, true);
 		Mouse(640, 540, false);
 		Assert.Equal(new[] { "hover", "start", "unhover", "hover", "end", "release" }, log);
+
+		log.Clear();
+		Finger(2, 640, 540);
+		Input.SetTouches(new Touch[0]);   // the finger vanishes: its end reaches the button
+		Engine.Step();
+		Assert.Equal(new[] { "hover", "start", "end", "release" }, log);
 	}
 
 	/// <summary>

@@ -20,6 +20,14 @@ public class SingleTouchController : MonoBehaviour
 		InputControlTouch.touchStarted += NewTouch;
 	}
 	
+	void OnDestroy()
+	{
+		// The static event and a held touch would otherwise still call this dead controller.
+		InputControlTouch.touchStarted -= NewTouch;
+		if(currentTouch != null)
+			currentTouch.touchEnded -= EndTouch;
+	}
+	
 	protected virtual void NewTouch(object sender, EasyTouchArgs e)
 	{
 		if(currentTouch == null)

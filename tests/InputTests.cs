@@ -112,6 +112,11 @@ public class InputTests : EngineTest
 		Assert.Equal(new[] { "high 0", "high -1", "low -1" }, got);
 		Assert.Equal(new[] { "first", "move", "move", "end" }, follower.log);
 		Assert.Equal(new[] { new Vector3(0, 2.5f, 0), new Vector3(0, 2.5f, 0), new Vector3(1, 2.5f, 0), new Vector3(1, 2.5f, 0) }, follower.at);
+
+		Object.Destroy(follower);
+		Engine.Step();
+		Mouse(640, 540, true);   // a destroyed follower takes no new touch
+		Assert.Equal(4, follower.log.Count);
 	}
 
 	[Fact]
@@ -134,6 +139,12 @@ public class InputTests : EngineTest
 		Engine.Step();
 		Assert.Equal(3, Assert.Single(InputControlTouch.instance.touches).fingerId);
 		Assert.Equal("first", follower.log[4]);
+
+		Object.Destroy(follower);
+		Engine.Step();
+		Input.SetTouches(new Touch[0]);   // its finger ends once it is gone: no end for it
+		Engine.Step();
+		Assert.Equal("move", follower.log[follower.log.Count - 1]);
 	}
 
 	[Fact]

@@ -42,8 +42,8 @@ public class FlashSprite : MonoBehaviour
     }
     /// <summary>
     /// A flash starts at power. Without smooth it holds for the whole duration, then drops to 0.
-    /// With smooth it fades as timer/duration, e.g. 0.2 left of 0.5 gives 0.4. A duration of zero
-    /// or less never updates.
+    /// With smooth it fades as power * timer/duration, e.g. 0.2 left of 0.5 at power 1 gives 0.4.
+    /// A duration of zero or less never updates.
     /// </summary>
     public void Flash(Color color, float power, float duration, bool smooth)
     {
@@ -75,7 +75,7 @@ public class FlashSprite : MonoBehaviour
             }
             else if (smooth)
             {
-                flash = timer / duration;
+                flash = power * timer / duration;
             }
             SetFlashValue();
         }

@@ -19,6 +19,10 @@ public class AutoRes_Base : MonoBehaviour
     protected virtual void AwakenAutoRes ()
     {
         autoResolution = FindAutoResolution(transform);
+        if (autoResolution == null)
+        {
+            return;
+        }
         autoResolution.AddAddon(this);
         UpdatedRes();
     }

@@ -13,9 +13,9 @@ public class AutoRes_Anchor : AutoRes_Base
 
     protected override void AwakenAutoRes()
     {
-        base.AwakenAutoRes();
-
         updateAgain = 0;
+
+        base.AwakenAutoRes();
     }
 
     /// <summary>

@@ -81,6 +81,6 @@ public class AutoInstancer
 	{
 		var spawn = GameObject.Instantiate(prefab);
 		spawn.name = prefab.gameObject.name;
-		return (T)spawn;
+		return spawn;
 	}
 }

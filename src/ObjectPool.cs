@@ -154,7 +154,7 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
         // when overflow is allowed.
         if (maxPoolSize <= 0 || pool.Count < maxPoolSize || allowOverFlow)
         {
-            GameObject newObj = Instantiate(poolPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject newObj = Instantiate(poolPrefab, Vector3.zero, Quaternion.identity);
 
             ObjectPoolObj poolObjInfo = newObj.GetComponent<ObjectPoolObj>();
             if (poolObjInfo == null) { poolObjInfo = newObj.AddComponent<ObjectPoolObj>(); }

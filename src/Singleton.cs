@@ -23,7 +23,7 @@ public class Singleton
     {
         Type type = typeof(T);
         if (singletons.ContainsKey(type)) { return (T)singletons[type]; }
-        T behaviour = (T)GameObject.FindObjectOfType<T>();
+        T behaviour = GameObject.FindObjectOfType<T>();
         if (behaviour != null) { singletons.Add(type, behaviour); }
         return behaviour;
     }

@@ -261,7 +261,7 @@ public class X360InputManager : Singleton<X360InputManager> {
 
     void CheckP1MenuSelect(Gamepad gamepad)
     {
-        if ((int)gamepad == (int)Gamepad.P1)
+        if (gamepad == Gamepad.P1)
         {
             if (Mathf.Abs(Input.GetAxis(_currentGamePadString + "_LeftHorizontal")) > DeadzoneBuffer ||
                 Mathf.Abs(Input.GetAxis(_currentGamePadString + "_LeftVertical")) > DeadzoneBuffer)
@@ -344,7 +344,7 @@ public class X360InputManager : Singleton<X360InputManager> {
 
     void CheckLeftBumperDownState(Gamepad pad, float padValue)
     {
-        if ((int)pad == (int)Gamepad.P1)
+        if (pad == Gamepad.P1)
         {
             // Any value above 0 counts as pressed, with no deadzone, so a trigger resting slightly
             // above zero reads as held.
@@ -391,7 +391,7 @@ public class X360InputManager : Singleton<X360InputManager> {
 
     void CheckRightBumperDownState( Gamepad pad, float padValue)
     {
-        if ((int)pad == (int)Gamepad.P1)
+        if (pad == Gamepad.P1)
         {
             if (padValue > 0)
             {

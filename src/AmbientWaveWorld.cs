@@ -16,8 +16,7 @@ public class AmbientWaveWorld : BaseManager<AmbientWaveWorld>
 	/// </summary>
 	public float WaveX(float worldX, float worldY)
 	{
-		float y = Mathf.Sin((worldX+this.x)*frequencyOverX+(worldY+this.y)*frequencyOverY);
-		return y;
+		return Mathf.Sin((worldX+x)*frequencyOverX+(worldY+y)*frequencyOverY);
 	}
 
 	void Update()

@@ -108,8 +108,7 @@ public class GameSoundGroup : PrefabObj<GameSoundGroupData>
 	}
 	protected void ListenToUpdateRecursive(SoundChangedDelegate callback)
 	{
-		Dictionary<GameSoundGroup, SoundChangedDelegate> allDelegates = Singleton.Get<GameSoundManager>().groupChangeDelegates;
-		Dictionary<GameSoundGroup, SoundChangedDelegate> delegates = allDelegates;
+		Dictionary<GameSoundGroup, SoundChangedDelegate> delegates = Singleton.Get<GameSoundManager>().groupChangeDelegates;
 		// The entry must already exist; CheckLoaded creates it.
 		delegates[this] += callback;
 		if (parentGroup != null)
@@ -128,8 +127,7 @@ public class GameSoundGroup : PrefabObj<GameSoundGroupData>
 	}
 	protected void UnlistenToUpdateRecursive(SoundChangedDelegate callback)
 	{
-		Dictionary<GameSoundGroup, SoundChangedDelegate> allDelegates = Singleton.Get<GameSoundManager>().groupChangeDelegates;
-		Dictionary<GameSoundGroup, SoundChangedDelegate> delegates = allDelegates;
+		Dictionary<GameSoundGroup, SoundChangedDelegate> delegates = Singleton.Get<GameSoundManager>().groupChangeDelegates;
 		delegates[this] -= callback;
         if (parentGroup != null)
         {

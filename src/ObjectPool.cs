@@ -232,8 +232,7 @@ public class ObjectPool : AutoInstanceObj<ObjectPool>
 
     public ObjectPoolObj Pull()
     {
-        ObjectPoolObj obj = PullObjectInst();
-        return obj;
+        return PullObjectInst();
     }
 
     public T Pull<T>() where T : ObjectPoolObj

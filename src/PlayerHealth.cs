@@ -72,7 +72,7 @@ public class PlayerHealth : MonoBehaviour
         Vector3 relativePos = transform.position-BaseManager<ShockwaveGame>.instance.gameCenter.position;
         // Rotates the blast to face away from the arena centre, toward where the player left.
         Quaternion rotation = Quaternion.Euler(0,0,-GameUtility.GetAngle(relativePos));
-        GameObject outBlast = Instantiate(spawnOnOutOfScreenBlast, transform.position, rotation);
+        Instantiate(spawnOnOutOfScreenBlast, transform.position, rotation);
         onFallDeath(this, null);
     }
 }

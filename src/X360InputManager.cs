@@ -65,11 +65,8 @@ public class X360InputManager : Singleton<X360InputManager> {
         // the properties would read null.
         _controllers = new X360ControllerData[2];
 
-        X360ControllerData data0 = new X360ControllerData();
-        X360ControllerData data1 = new X360ControllerData();
-
-        _controllers[0] = data0;
-        _controllers[1] = data1;
+        _controllers[(int)Gamepad.P1] = new X360ControllerData();
+        _controllers[(int)Gamepad.P2] = new X360ControllerData();
 
     }
 

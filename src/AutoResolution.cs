@@ -212,7 +212,7 @@ public class AutoResolution : MonoBehaviour
 		
 		// Perspective FOV that shows the same half-height (topOffset) at the background depth:
 		// twice atan(half-height / distance), in degrees. topOffset already holds the zoom.
-		float cameraFOV = (Mathf.Atan(topOffset / Mathf.Abs(baseCameraZ)) * 180 / Mathf.PI) * 2f;
+		float cameraFOV = (Mathf.Atan(topOffset / Mathf.Abs(baseCameraZ)) * Mathf.Rad2Deg) * 2f;
 		useCamera.fieldOfView = cameraFOV;
 		
 		lastWidth = Screen.width;

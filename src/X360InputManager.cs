@@ -226,17 +226,16 @@ public class X360InputManager : Singleton<X360InputManager> {
         // and release events separately.
         float tempL2 = Input.GetAxis(_currentGamePadString + "_L2");
         _controllers[(int)gamepad].L2 = tempL2;
-        CheckLeftBumperDownState(gamepad, tempL2);
+        CheckLeftTriggerDownState(gamepad, tempL2);
 
 
         float tempR2 = Input.GetAxis(_currentGamePadString + "_R2");
         _controllers[(int)gamepad].R2 = tempR2;
-        CheckRightBumperDownState(gamepad, tempR2);
+        CheckRightTriggerDownState(gamepad, tempR2);
 
 
-        // Despite the name, this handles the left stick for both pads, and either pad can move the
-        // menu.
-        CheckP1MenuSelect(gamepad);
+        // Handles the left stick of either pad, so both can move the menu.
+        CheckMenuSelect(gamepad);
 
         // Both right-stick axes are zeroed together unless either one passes the deadzone; a stick
         // held at 0.3 on one axis keeps its small reading on the other.
@@ -256,7 +255,7 @@ public class X360InputManager : Singleton<X360InputManager> {
         }
     }
 
-    void CheckP1MenuSelect(Gamepad gamepad)
+    void CheckMenuSelect(Gamepad gamepad)
     {
         if (gamepad == Gamepad.P1)
         {
@@ -339,7 +338,7 @@ public class X360InputManager : Singleton<X360InputManager> {
  
     }
 
-    void CheckLeftBumperDownState(Gamepad pad, float padValue)
+    void CheckLeftTriggerDownState(Gamepad pad, float padValue)
     {
         if (pad == Gamepad.P1)
         {
@@ -386,7 +385,7 @@ public class X360InputManager : Singleton<X360InputManager> {
         }
     }
 
-    void CheckRightBumperDownState( Gamepad pad, float padValue)
+    void CheckRightTriggerDownState( Gamepad pad, float padValue)
     {
         if (pad == Gamepad.P1)
         {

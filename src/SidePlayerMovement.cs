@@ -300,20 +300,20 @@ public class SidePlayerMovement : MonoBehaviour
 	{
 		//Floor
 
-		bool wasOnGround = false;
+		bool onGround = false;
 
 		RaycastHit2D floorHit = Physics2D.CapsuleCast(playerCollider.bounds.center, floorCheckRadius, CapsuleDirection2D.Vertical, 0, Vector2.down, floorOffset, groundLayers);
 
 		if (floorHit.collider != null)
 		{
-			wasOnGround = true;
+			onGround = true;
 
 			if (!grounded)
 			{
 				LandOnGround();
 			}
 		}
-		grounded = wasOnGround;
+		grounded = onGround;
 
 		bool leftIs = false;
 		bool rightIs = false;

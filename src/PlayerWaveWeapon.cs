@@ -56,12 +56,12 @@ public class PlayerWaveWeapon : MonoBehaviour
 	/// </summary>
 	public void FireShockWave(Vector3 position, float speed, float minAngle, float maxAngle)
 	{
-		float eachWait = 360f / fullCircleWaveAmount;
+		float angleStep = 360f / fullCircleWaveAmount;
 		int owner = gameObject.GetInstanceID();
 
 		for (int i = 0; i < fullCircleWaveAmount; i++)
 		{
-			float angleA = minAngle + eachWait * i;
+			float angleA = minAngle + angleStep * i;
 
 			if (angleA <= maxAngle)
 			{

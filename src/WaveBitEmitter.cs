@@ -58,12 +58,12 @@ public class WaveBitEmitter : MonoBehaviour
 					// Angles lie on an even circle starting at minAngle, keeping those up to
 					// maxAngle. Example: 8 waves, min 0, max 90 gives 0, 45, 90. Zero waves means
 					// no bits.
-					float eachWait = 360f / fullCircleWaveAmount;
+					float angleStep = 360f / fullCircleWaveAmount;
 					float offset = minAngle;
 					
 					for (int i=0; i<fullCircleWaveAmount; i++)
 					{
-						float angleA = offset + eachWait * i;
+						float angleA = offset + angleStep * i;
 						
 						if(angleA >= minAngle && angleA <= maxAngle)
 						{

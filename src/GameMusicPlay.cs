@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Starts the given music when this object starts; layer follows PlayMusicManager's rule, -1 for
-/// all.
+/// Starts the given music when this object starts; layer follows GameMusicManager.PlayMusic's
+/// rule, -1 for all.
 /// </summary>
 public class GameMusicPlay : MonoBehaviour
 {
